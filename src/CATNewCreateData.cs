@@ -420,12 +420,12 @@ namespace QuavaNex.VisualStudio.CATNewBase
                 return String.CompareOrdinal(res[1], res[2]) == 0;
             }
 
-            // "!KEY" is true when KEY is present, the same test as the bare key above.
+            // "!KEY" is true when KEY is absent.
             var str2 = new Regex("^!(.*)$");
             if (str2.IsMatch(exp))
             {
                 string[] res = str2.Split(exp);
-                return res.Length == 3 && Dico.ContainsKey(res[1]);
+                return res.Length == 3 && !Dico.ContainsKey(res[1]);
             }
             return false;
         }

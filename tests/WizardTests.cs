@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using QuavaNex.VisualStudio.CATNewBase;
 using QuavaNex.VisualStudio.CATSCMBase;
 using QuavaNex.VisualStudio.CATWSDialog;
@@ -72,6 +74,73 @@ namespace QuavaNex.VisualStudio.CATNewBase.Tests
 			Answer("Cancel", form => Find<RadioButton>(form, "Internal").Checked = true);
 			new NewDataCreate(untouched).Execute();
 			Assert.Empty(Directory.GetFileSystemEntries(untouched));
+		}
+
+		[Fact]
+		public void NewModuleWritesItsImakefileAndSendsItsPath()
+		{
+			var folder = NewFolder();
+			string paths = null;
+			EventHandler<CatAfterEventArgs> after = (sender, e) => paths = e.FilePaths;
+			CatEventManager.Instance().AfterEvent += after;
+			try
+			{
+				Answer("OK", form => All(form).OfType<TextBox>().Single().Text = "Foo.m");
+				new NewModCreate(folder).Execute();
+			}
+			finally
+			{
+				CatEventManager.Instance().AfterEvent -= after;
+			}
+			var imakefile = File.ReadAllText(Path.Combine(folder, "Foo.m", "Imakefile.mk"));
+			Assert.Contains("Module Foo", imakefile);
+			Assert.Contains("SHARED LIBRARY", imakefile);
+			Assert.Equal(Path.Combine(folder, "Foo.m\\Imakefile.mk") + ";", paths);
+		}
+
+		static void CreateFramework(string folder, bool test)
+		{
+			Answer("OK", form =>
+			{
+				All(form).OfType<TextBox>().Single().Text = "Foo";
+				if (!test) return;
+				All(form).OfType<ComboBox>().Single(c => c.Items.Contains("Test")).SelectedItem = "Test";
+				Find<CheckBox>(form, "With web content").Checked = true;
+			});
+			Environment.CurrentDirectory = folder;
+			new NewFwCreate(folder).Execute();
+		}
+
+		[Fact]
+		public void NewFrameworkWritesAnXmlIdentityCardAboveTheBuildLevelAndAHeaderOtherwise()
+		{
+			var assembly = typeof(InfFileEngine).Assembly.Location;
+			var stubs = Path.Combine(assembly.Substring(0, assembly.LastIndexOf("code", StringComparison.Ordinal)), "stubs");
+			var path = Environment.GetEnvironmentVariable("PATH");
+			var current = Environment.CurrentDirectory;
+			try
+			{
+				Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + path);
+				Environment.SetEnvironmentVariable("mkmkbuild", "621200000");
+				var folder = NewFolder();
+				CreateFramework(folder, true);
+				// mkICBatch is not modal: wait for its change.
+				var card = Path.Combine(folder, "Foo.tst", "IdentityCard", "IdentityCard.xml");
+				for (int i = 0; i < 100 && !(File.Exists(card) && File.ReadAllText(card).Contains("VENWebBuildTools")); i++) Thread.Sleep(100);
+				Assert.Contains("<ToolPrerequisite name=\"VENWebBuildTools\"/>", File.ReadAllText(card));
+
+				Environment.SetEnvironmentVariable("mkmkbuild", null);
+				folder = NewFolder();
+				CreateFramework(folder, false);
+				Assert.Contains("framework Foo", File.ReadAllText(Path.Combine(folder, "Foo", "IdentityCard", "IdentityCard.h")));
+				Assert.False(File.Exists(Path.Combine(folder, "Foo", "IdentityCard", "IdentityCard.xml")));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+				Environment.SetEnvironmentVariable("mkmkbuild", null);
+				Environment.CurrentDirectory = current;
+			}
 		}
 
 		[Fact]
