@@ -249,15 +249,15 @@ namespace QuavaNex.VisualStudio.CATNewBase
                             return;
                 }
 
-                // The file is truncated before the template check, so a missing template leaves an
-                // empty file.
+                // The template is checked before the file is opened, so a missing template leaves
+                // the file as it was.
+                string templateFile = Path.Combine(_assyPath, "Templates.Rsc\\models\\" + template);
+                if (!File.Exists(templateFile))
+                    throw new FileNotFoundException("the file is not in the runtimeview", templateFile);
+
                 var swDest = new StreamWriter(file);
                 try
                 {
-
-                    string templateFile = Path.Combine(_assyPath, "Templates.Rsc\\models\\" + template);
-                    if (!File.Exists(templateFile))
-                        throw new FileNotFoundException("the file is not in the runtimeview", _infFile);
 
                     Debug.WriteLine("Writting file :" + file);
                     ParseTemplateFile(templateFile, ref swDest);
@@ -276,6 +276,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -353,7 +354,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
 
             string templateFile = Path.Combine(_assyPath, "Templates.Rsc\\models\\" + file + ".template");
             if (!File.Exists(templateFile))
-                throw new FileNotFoundException("the file is not in the runtimeview", _infFile);
+                throw new FileNotFoundException("the file is not in the runtimeview", templateFile);
 
             ParseTemplateFile(templateFile, ref swDest);
             return swDest;

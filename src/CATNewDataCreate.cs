@@ -31,8 +31,9 @@ namespace QuavaNex.VisualStudio.CATNewBase
 			switch (catCreateAdaptorPane.ScopeFroData)
 			{
 				case DataScope.LocalData:
-					// Local data returns early, so OS subfolders are never made and the pane is
-					// left undisposed.
+					// Local data returns early, so OS subfolders are never made.
+					catCreateAdaptorPane.Dispose();
+					catCreateWizardForm.Dispose();
 					if (!Directory.Exists(Newpath)) Directory.CreateDirectory(Newpath);
 					return true;
 				case DataScope.InternalData:
@@ -106,6 +107,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
 			{
 				string companyName = CATSCMBase.Properties.Settings.Default.companyName;
 				Dico.Add("company", companyName);
+				registryKey.Close();
 			}
 
 			switch (moduleType)
