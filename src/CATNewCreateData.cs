@@ -150,9 +150,9 @@ namespace QuavaNex.VisualStudio.CATNewBase
                 int pos = chain.IndexOf(" ", StringComparison.Ordinal);
                 if (pos > 0)
                 {
-                    string file = chain.Substring(0, pos);
-                    string template = chain.Substring(pos + 1);
-                    Instanciatetemplate(Path.Combine(Dico["prjpath"], template), file);
+                    string template = chain.Substring(0, pos);
+                    string file = chain.Substring(pos + 1);
+                    Instanciatetemplate(Path.Combine(Dico["prjpath"], file), template);
                 }
             }
         }
