@@ -96,7 +96,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
                 {
                     // Matches lines of the form "[!verb]arguments"; Split returns the empty
                     // prefix, the verb, the arguments and the empty suffix.
-                    var str = new Regex("^\\[!([^\\]]*)\\](.*)$");
+                    var tagPattern = new Regex("^\\[!([^\\]]*)\\](.*)$");
 
                     var cs = sr.ReadLine();
                     if (cs == null) continue;
@@ -109,7 +109,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
                     if (!doCopy) continue;
 
 
-                    string[] res = str.Split(cs);
+                    string[] res = tagPattern.Split(cs);
 
                     // Lines not matching the pattern split to one part and are ignored.
                     if (res.Length <= 3) continue;
@@ -408,10 +408,10 @@ namespace QuavaNex.VisualStudio.CATNewBase
 
             //we admit M as "format" of the parameters (i.e. (X == Y)). that can be change...
             //test if there is a "==" between two txt 
-            var str1 = new Regex("^(.*)==(.*)$");
-            if (str1.IsMatch(exp))
+            var equalityPattern = new Regex("^(.*)==(.*)$");
+            if (equalityPattern.IsMatch(exp))
             {
-                string[] res = str1.Split(exp);
+                string[] res = equalityPattern.Split(exp);
                 // Operands are resolved through Dico when they are keys, otherwise used as literal
                 // text; whitespace is kept, so "A == B" compares "A " with " B".
                 if (res.Length != 4) return false;
@@ -422,10 +422,10 @@ namespace QuavaNex.VisualStudio.CATNewBase
             }
 
             // "!KEY" is true when KEY is absent.
-            var str2 = new Regex("^!(.*)$");
-            if (str2.IsMatch(exp))
+            var negationPattern = new Regex("^!(.*)$");
+            if (negationPattern.IsMatch(exp))
             {
-                string[] res = str2.Split(exp);
+                string[] res = negationPattern.Split(exp);
                 return res.Length == 3 && !Dico.ContainsKey(res[1]);
             }
             return false;
