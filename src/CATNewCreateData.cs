@@ -168,9 +168,9 @@ namespace QuavaNex.VisualStudio.CATNewBase
             CreateXmlIdCard(chain);
             if (Dico.Keys.Contains("WITHWEB")) withwebKeyword();
             //open file
-            var dte2 = (DTE2)QuavaNex.VisualStudio.CATSCMBase.CatToolServices.Instance.ServiceProvider.GetService(typeof (EnvDTE.DTE));
-            var upgradescript = Path.Combine(Dico["prjpath"], chain, "IdentityCard", "IdentityCard.xml");
-            if (dte2 != null && dte2.ItemOperations != null) dte2.ItemOperations.OpenFile(upgradescript, EnvDTE.Constants.vsViewKindAny);
+            var dte2 = (DTE2)CatToolServices.Instance.ServiceProvider.GetService(typeof (EnvDTE.DTE));
+            var idCardPath = Path.Combine(Dico["prjpath"], chain, "IdentityCard", "IdentityCard.xml");
+            if (dte2 != null && dte2.ItemOperations != null) dte2.ItemOperations.OpenFile(idCardPath, EnvDTE.Constants.vsViewKindAny);
         }
 
         private void withwebKeyword()
@@ -220,8 +220,8 @@ namespace QuavaNex.VisualStudio.CATNewBase
         private void CreateXmlIdCard(string framework)
         {
             if (!IsSafeCommandArgument(framework)) return;
-            var mkCreateLink = new CatDosCommand("TCK", "mkCreateIC " + framework, "") { IsModal = true, RegisterTrace = false };
-            CatToolServices.Instance.ExecuteDosCommand(mkCreateLink);
+            var mkCreateIC = new CatDosCommand("TCK", "mkCreateIC " + framework, "") { IsModal = true, RegisterTrace = false };
+            CatToolServices.Instance.ExecuteDosCommand(mkCreateIC);
         }
 
         /// <summary>
