@@ -90,16 +90,16 @@ namespace QuavaNex.VisualStudio.CATNewBase
 			}
 
 			var moduleType = catCreateAdaptorPane.TypeOfModule;
-			string p = catCreateAdaptorPane._FWNameTb.Text;
+			string moduleName = catCreateAdaptorPane._FWNameTb.Text;
 			catCreateAdaptorPane.Dispose();
 			catCreateWizardForm.Dispose();
 			
 			// A trailing ".m" is stripped so "Foo.m" becomes "Foo"; templates add the suffix back.
-			if (p.EndsWith(".m")) p = p.Substring(0, p.Length-2);
+			if (moduleName.EndsWith(".m")) moduleName = moduleName.Substring(0, moduleName.Length-2);
 
 			// NAME picks the inf template; some module types below overwrite it.
 			Dico.Add("NAME", "CATModule");
-			Dico.Add("PROJECT_NAME", p);
+			Dico.Add("PROJECT_NAME", moduleName);
 			       
 			var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion");
 			// The company entry is added only when this registry key can be opened.
