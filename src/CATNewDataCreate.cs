@@ -28,7 +28,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
 			// Every data scope lives under a "CNext" folder below the context path.
 			Newpath = Path.Combine(Newpath, "CNext");
 
-			switch (catCreateAdaptorPane.ScopeFroData)
+			switch (catCreateAdaptorPane.ScopeForData)
 			{
 				case DataScope.LocalData:
 					// Local data returns early, so OS subfolders are never made.

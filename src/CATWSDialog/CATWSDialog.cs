@@ -97,7 +97,7 @@ namespace QuavaNex.VisualStudio.CATWSDialog
 			_osList.Items.AddRange(new object[] { "win", "linux" });
 		}
 
-		public DataScope ScopeFroData
+		public DataScope ScopeForData
 		{
 			get { return _local.Checked ? DataScope.LocalData : _internal.Checked ? DataScope.InternalData : DataScope.SpecificsData; }
 		}
