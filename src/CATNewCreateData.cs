@@ -53,9 +53,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
         protected virtual bool ExecuteInfFile()
         {
 
-            var infEngine = new InfFileEngine(Dico);
-            var res = infEngine.Execute();
-            return res == 0;
+            return new InfFileEngine(Dico).Execute() == 0;
         }
     }
 
@@ -113,8 +111,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
 
                     // Lines not matching the pattern split to one part and are ignored.
                     if (res.Length <= 3) continue;
-                    string outStr = res[2];
-                    outStr = outStr.Trim();
+                    string outStr = res[2].Trim();
 
                     // Placeholders are replaced before the verb runs, so paths may use any Dico
                     // value.
@@ -205,8 +202,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
 
         private static bool else_Keyword(bool doCopy)
         {
-            doCopy = !doCopy;
-            return doCopy;
+            return !doCopy;
         }
 
         private void If_Keyword(ref bool doCopy, ref int depth, string cs)
@@ -391,9 +387,7 @@ namespace QuavaNex.VisualStudio.CATNewBase
 
         private static string date_Keyword(string cs)
         {
-            string rs = DateTime.Now.ToString("yyyy/MM/dd");
-            cs = cs.Replace("[!date]", rs);
-            return cs;
+            return cs.Replace("[!date]", DateTime.Now.ToString("yyyy/MM/dd"));
         }
 
         private bool EvaluateExpression(string exp)
