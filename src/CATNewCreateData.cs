@@ -227,53 +227,46 @@ namespace QuavaNex.VisualStudio.CATNewBase
         /// <param name="template"></param>
         private void Instanciatetemplate(string file, string template)
         {
+            var dirName = Path.GetDirectoryName(file);
+            if ((dirName != null) && !Directory.Exists(dirName))
+            {
+                if (Dico.ContainsKey("ODTMODE"))
+                {
+                    Directory.CreateDirectory(dirName);
+                }
+                else
+                    if (MessageBox.Show(string.Format(CATNewBase_nls.DoesnTExistDoYouWantToCreateIt, dirName), CATNewBase_nls.NewItem,
+                                      MessageBoxButtons.OKCancel, MessageBoxIcon.Question,
+                                      MessageBoxDefaultButton.Button1) == DialogResult.OK)
+                        Directory.CreateDirectory(dirName);
+                    else
+                        return;
+            }
+
+            // The template is checked before the file is opened, so a missing template leaves
+            // the file as it was.
+            string templateFile = Path.Combine(_assyPath, "Templates.Rsc\\models\\" + template);
+            if (!File.Exists(templateFile))
+                throw new FileNotFoundException("the file is not in the runtimeview", templateFile);
+
+            var swDest = new StreamWriter(file);
             try
             {
-                var dirName = Path.GetDirectoryName(file);
-                if ((dirName != null) && !Directory.Exists(dirName))
-                {
-                    if (Dico.ContainsKey("ODTMODE"))
-                    {
-                        Directory.CreateDirectory(dirName);
-                    }
-                    else
-                        if (MessageBox.Show(string.Format(CATNewBase_nls.DoesnTExistDoYouWantToCreateIt, dirName), CATNewBase_nls.NewItem,
-                                          MessageBoxButtons.OKCancel, MessageBoxIcon.Question,
-                                          MessageBoxDefaultButton.Button1) == DialogResult.OK)
-                            Directory.CreateDirectory(dirName);
-                        else
-                            return;
-                }
 
-                // The template is checked before the file is opened, so a missing template leaves
-                // the file as it was.
-                string templateFile = Path.Combine(_assyPath, "Templates.Rsc\\models\\" + template);
-                if (!File.Exists(templateFile))
-                    throw new FileNotFoundException("the file is not in the runtimeview", templateFile);
-
-                var swDest = new StreamWriter(file);
-                try
-                {
-
-                    Debug.WriteLine("Writting file :" + file);
-                    ParseTemplateFile(templateFile, ref swDest);
-                }
-                finally
-                {
-                    swDest.Dispose();
-                }
-
-                // Paths are recorded only for files written without an exception.
-                _filepathes += file + ";";
-
-                // faire le open ici
-                var dte2 = (DTE2)CatToolServices.Instance.ServiceProvider.GetService(typeof(EnvDTE.DTE));
-                if (dte2 != null && dte2.ItemOperations != null) dte2.ItemOperations.OpenFile(file, EnvDTE.Constants.vsViewKindAny);
+                Debug.WriteLine("Writting file :" + file);
+                ParseTemplateFile(templateFile, ref swDest);
             }
-            catch (Exception)
+            finally
             {
-                throw;
+                swDest.Dispose();
             }
+
+            // Paths are recorded only for files written without an exception.
+            _filepathes += file + ";";
+
+            // faire le open ici
+            var dte2 = (DTE2)CatToolServices.Instance.ServiceProvider.GetService(typeof(EnvDTE.DTE));
+            if (dte2 != null && dte2.ItemOperations != null) dte2.ItemOperations.OpenFile(file, EnvDTE.Constants.vsViewKindAny);
         }
 
         private void ParseTemplateFile(string templateFile, ref StreamWriter swDest)
